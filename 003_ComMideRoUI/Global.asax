@@ -1,0 +1,1 @@
+<%@ Application Inherits="Com.MideRo.UI.MvcApplication" Language="C#" %>
