@@ -1,6 +1,7 @@
 using Com.MideRo.BLL;
 using Com.MideRo.Model;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -55,10 +56,11 @@ namespace Com.MideRo.UI.Controllers
         [HttpPost]
         public ActionResult LoadActionData()
         {
+            var list = this.permitBLL.GetAllActionList() ?? new List<M_MideRo_Action>();
             var res = new 
             {
-                total = this.permitBLL.GetAllActionList().Count,
-                rows = this.permitBLL.GetAllActionList()
+                total = list.Count,
+                rows = list
             };
             return Json(res,JsonRequestBehavior.AllowGet);
         }

@@ -1,6 +1,7 @@
 using Com.MideRo.BLL;
 using Com.MideRo.Model;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -22,10 +23,11 @@ namespace Com.MideRo.UI.Controllers
         [HttpPost]
         public ActionResult LoadRoleData()
         {
+            var list = this.permitBLL.GetAllRoleList() ?? new List<M_MideRo_Role>();
             var res = new
             {
-                total = this.permitBLL.GetAllRoleList().Count,
-                rows=this.permitBLL.GetAllRoleList()
+                total = list.Count,
+                rows=list
             };
             return Json(res);
         }
