@@ -23,8 +23,8 @@ post() { curl -s -m 60 --data-urlencode "$2" ${3:+--data-urlencode "$3"} ${4:+--
 close='parent.$("#dialog").dialog("close")'
 
 check "home links to both pages" "$(curl -s -m 120 $B/)" 'href="/Action"' 'href="/Role"'
-check "pages have their grid and dialog" "$(curl -s $B/Action)$(curl -s $B/Role)" \
-  "url:'/Action/LoadActionData'" "url:'/Role/LoadRoleData'" 'id="dialog"'
+check "action page has its grid and dialog" "$(curl -s $B/Action)" "url:'/Action/LoadActionData'" 'id="dialog"'
+check "role page has its grid and dialog" "$(curl -s $B/Role)" "url:'/Role/LoadRoleData'" 'id="dialog"'
 check "grids are empty on a new database" "$(post /Action/LoadActionData x=)$(post /Role/LoadRoleData x=)" \
   '{"total":0,"rows":[]}{"total":0,"rows":[]}'
 check "adding an action closes the dialog" "$(post /Action/AddAction AName=查看 AValue=view)" "$close"
