@@ -1,7 +1,8 @@
 // Stand-in for SQL Server, which can't be had here; not the real server. It listens on 127.0.0.1:1433,
 // speaks the part of the TDS protocol that the data layer's SqlClient calls use (pre-login, login,
-// SQL batches and sp_executesql), and runs every statement in SQLite on a database file, creating
-// the schema from the data layer's script when the file is new.
+// SQL batches, sp_executesql, and a transaction's begin, commit and rollback), and runs every
+// statement in SQLite on a database file, creating the schema from the data layer's script when the
+// file is new.
 // Usage: dotnet run --project stubs -- <database file> <schema script>
 using System.Net;
 using System.Net.Sockets;
@@ -33,6 +34,7 @@ while (true)
 void Serve(TcpClient client)
 {
     using var stream = client.GetStream();
+    bool inTransaction = false;
     try
     {
         while (true)
@@ -55,11 +57,43 @@ void Serve(TcpClient client)
                     Execute(w, Encoding.Unicode.GetString(msg, headers, msg.Length - headers), new());
                 else if (type == 0x03)
                     Rpc(w, new BinaryReader(new MemoryStream(msg, headers, msg.Length - headers)));
+                else if (type == 0x0E)
+                    inTransaction = Transaction(w, msg[headers], inTransaction); // request type's low byte
             }
             Send(stream, o.ToArray());
         }
     }
     catch (IOException) { }
+    finally
+    {
+        if (inTransaction) // the client went away mid-transaction
+            Transaction(new BinaryWriter(new MemoryStream()), 8, true);
+    }
+}
+
+// Transaction manager request: begin (5) holds the database for this session alone until commit (7)
+// or rollback (8), as SQL Server's locks would hold back the other sessions.
+bool Transaction(BinaryWriter w, byte request, bool open)
+{
+    if (request == 5 ? !open : open)
+    {
+        if (request == 5)
+            Monitor.Enter(db);
+        using var cmd = db.CreateCommand();
+        cmd.CommandText = request == 5 ? "begin" : request == 7 ? "commit" : "rollback";
+        cmd.ExecuteNonQuery();
+        if (request != 5)
+            Monitor.Exit(db);
+    }
+    byte[] descriptor = { 8, 1, 0, 0, 0, 0, 0, 0, 0 };
+    Token(w, 0xE3, b =>
+    {
+        b.Write((byte)(request == 5 ? 8 : request == 7 ? 9 : 10)); // ENVCHANGE begin, commit or rollback
+        b.Write(request == 5 ? descriptor : new byte[] { 0 });
+        b.Write(request == 5 ? new byte[] { 0 } : descriptor);
+    });
+    Done(w, 0, 0, 0);
+    return request == 5;
 }
 
 (byte, byte[]) Receive(Stream stream)

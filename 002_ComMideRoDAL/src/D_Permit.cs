@@ -57,8 +57,8 @@ namespace Com.MideRo.DAL
         {
             SqlParameter para = new SqlParameter("@RId",SqlDbType.Int,4);
             // The string is converted to Int when the command runs, so a non-numeric rid fails at
-            // execution, not here.
-            para.Value = rid;
+            // execution, not here. A missing rid is sent as NULL and matches no row.
+            para.Value = (object)rid ?? System.DBNull.Value;
             string sql = sql5;
             SqlParameter[] sqlparameters = { para };
             return SqlHelper.ExecuteQuery(sql, sqlparameters);

@@ -1,3 +1,4 @@
+using System;
 using System.Data.SqlClient;
 using System.Data;
 
@@ -9,26 +10,30 @@ namespace Com.MideRo.DAL
         #region 私有方法(辅助方法)
         
         static readonly string strcon = "server=.;database=MideRoPermit;uid=sa;pwd=<DB_PASSWORD>";
-        static SqlConnection con = null;
-        static SqlCommand cmd = null;
-        //打开数据库
+        [ThreadStatic] static SqlConnection con = null;
+        [ThreadStatic] static SqlCommand cmd = null;
+        [ThreadStatic] static SqlTransaction tran = null;
+        //打开数据库(事务中沿用事务的连接)
         static void Open()
         {
+            if (tran != null)
+                return;
             con = new SqlConnection(strcon);
             con.Open();
         }
         //关闭数据库
         static void Close()
         {
-            con.Close();
+            if (tran == null)
+                con.Close();
         }
         //命令预处理
         static void PreparedCommand(string sql, params SqlParameter[] sqlparameters)
         {
-            // Every call opens a new connection and overwrites the shared con and cmd fields, so
-            // Close only affects the most recent connection.
+            // Every call opens a new connection (inside a transaction, reuses its connection) in
+            // this thread's own con and cmd fields, so concurrent requests never share them.
             Open();
-            cmd = new SqlCommand(sql, con);
+            cmd = new SqlCommand(sql, con, tran);
             cmd.Parameters.Clear();
             // A null or empty parameter array is allowed and runs the SQL with no parameters.
             if (sqlparameters != null && sqlparameters.Length > 0)
@@ -50,8 +55,14 @@ namespace Com.MideRo.DAL
             PreparedCommand(sql, sqlparameters);
             DataTable table = new DataTable();
             SqlDataAdapter sda = new SqlDataAdapter(cmd);
-            sda.Fill(table);
-            Close();
+            try
+            {
+                sda.Fill(table);
+            }
+            finally
+            {
+                Close();
+            }
             return table;
         }
 
@@ -60,8 +71,33 @@ namespace Com.MideRo.DAL
         public static void ExecuteNonQuery(string sql, params SqlParameter[] sqlparameters)
         {
             PreparedCommand(sql, sqlparameters);
-            cmd.ExecuteNonQuery();
-            Close();
+            try
+            {
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        //事务：work中的增删改共用一个连接，全部成功才提交，否则回滚
+        public static void ExecuteTransaction(Action work)
+        {
+            Open();
+            try
+            {
+                using (tran = con.BeginTransaction())
+                {
+                    work();
+                    tran.Commit();
+                }
+            }
+            finally
+            {
+                tran = null;
+                Close();
+            }
         }
 
         //查询结果集（返回数据读取器）
@@ -69,8 +105,16 @@ namespace Com.MideRo.DAL
         {
             PreparedCommand(sql, sqlparameters);
             //约定：执行返回结果集的命令时必须声明关闭操作将与之连接的连接对象
-            SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            return reader;      
+            try
+            {
+                SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                return reader;
+            }
+            catch
+            {
+                Close();
+                throw;
+            }
         }
 
         #endregion

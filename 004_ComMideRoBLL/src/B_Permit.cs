@@ -112,16 +112,19 @@ namespace Com.MideRo.BLL
         public void AddRoleAction(string aids, string rid)
         {
             // Existing permissions for the role are deleted before the new ids are added, so the
-            // call replaces the whole set rather than merging; a failure partway through leaves
-            // the role with only the ids added so far.
-            permitDAL.DeleteRoleAction(rid);
-            // Each piece between commas is passed on unchanged: spaces are not trimmed, duplicates
-            // are not removed, and an empty string or a trailing comma yields an empty id. A null
-            // aids throws only after the delete has run.
-            foreach (string aid in aids.Split(','))
+            // call replaces the whole set rather than merging; all of it is one transaction, so a
+            // failure partway through leaves the role's permissions as they were.
+            DAL.SqlHelper.ExecuteTransaction(() =>
             {
-                permitDAL.AddRoleAction(aid, rid);
-            }
+                permitDAL.DeleteRoleAction(rid);
+                // Each piece between commas is passed on unchanged: spaces are not trimmed, duplicates
+                // are not removed, and an empty string or a trailing comma yields an empty id. A null
+                // aids throws, and the delete is rolled back.
+                foreach (string aid in aids.Split(','))
+                {
+                    permitDAL.AddRoleAction(aid, rid);
+                }
+            });
         }
     }
 }
