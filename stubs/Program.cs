@@ -67,7 +67,7 @@ void Serve(TcpClient client)
     finally
     {
         if (inTransaction) // the client went away mid-transaction
-            Transaction(new BinaryWriter(new MemoryStream()), 8, true);
+            EndTransaction("rollback");
     }
 }
 
@@ -75,25 +75,37 @@ void Serve(TcpClient client)
 // or rollback (8), as SQL Server's locks would hold back the other sessions.
 bool Transaction(BinaryWriter w, byte request, bool open)
 {
-    if (request == 5 ? !open : open)
+    bool begin = request == 5;
+    if (begin && !open)
     {
-        if (request == 5)
-            Monitor.Enter(db);
-        using var cmd = db.CreateCommand();
-        cmd.CommandText = request == 5 ? "begin" : request == 7 ? "commit" : "rollback";
-        cmd.ExecuteNonQuery();
-        if (request != 5)
-            Monitor.Exit(db);
+        Monitor.Enter(db);
+        RunSql("begin");
     }
+    else if (!begin && open)
+        EndTransaction(request == 7 ? "commit" : "rollback");
     byte[] descriptor = { 8, 1, 0, 0, 0, 0, 0, 0, 0 };
     Token(w, 0xE3, b =>
     {
-        b.Write((byte)(request == 5 ? 8 : request == 7 ? 9 : 10)); // ENVCHANGE begin, commit or rollback
-        b.Write(request == 5 ? descriptor : new byte[] { 0 });
-        b.Write(request == 5 ? new byte[] { 0 } : descriptor);
+        b.Write((byte)(begin ? 8 : request == 7 ? 9 : 10)); // ENVCHANGE begin, commit or rollback
+        b.Write(begin ? descriptor : new byte[] { 0 });
+        b.Write(begin ? new byte[] { 0 } : descriptor);
     });
     Done(w, 0, 0, 0);
-    return request == 5;
+    return begin;
+}
+
+// Commits or rolls back this session's transaction and lets the other sessions at the database again.
+void EndTransaction(string how)
+{
+    RunSql(how);
+    Monitor.Exit(db);
+}
+
+void RunSql(string sql)
+{
+    using var cmd = db.CreateCommand();
+    cmd.CommandText = sql;
+    cmd.ExecuteNonQuery();
 }
 
 (byte, byte[]) Receive(Stream stream)
