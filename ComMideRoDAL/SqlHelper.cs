@@ -28,7 +28,7 @@ namespace Com.MideRo.DAL
                 con.Close();
         }
         //命令预处理
-        static void PreparedCommand(string sql, params SqlParameter[] sqlparameters)
+        static void PrepareCommand(string sql, params SqlParameter[] sqlparameters)
         {
             // Every call opens a new connection (inside a transaction, reuses its connection) in
             // this thread's own con and cmd fields, so concurrent requests never share them.
@@ -52,7 +52,7 @@ namespace Com.MideRo.DAL
         //查询方法
         public static DataTable ExecuteQuery(string sql, params SqlParameter[] sqlparameters)
         {
-            PreparedCommand(sql, sqlparameters);
+            PrepareCommand(sql, sqlparameters);
             DataTable table = new DataTable();
             SqlDataAdapter sda = new SqlDataAdapter(cmd);
             try
@@ -70,7 +70,7 @@ namespace Com.MideRo.DAL
         //增删改
         public static void ExecuteNonQuery(string sql, params SqlParameter[] sqlparameters)
         {
-            PreparedCommand(sql, sqlparameters);
+            PrepareCommand(sql, sqlparameters);
             try
             {
                 cmd.ExecuteNonQuery();
@@ -103,12 +103,11 @@ namespace Com.MideRo.DAL
         //查询结果集（返回数据读取器）
         public static SqlDataReader ExecuteReader(string sql, params SqlParameter[] sqlparameters)
         {
-            PreparedCommand(sql, sqlparameters);
+            PrepareCommand(sql, sqlparameters);
             //约定：执行返回结果集的命令时必须声明关闭操作将与之连接的连接对象
             try
             {
-                SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-                return reader;
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {
