@@ -17,11 +17,7 @@ bool created = !File.Exists(args[0]);
 var db = new SqliteConnection("Data Source=" + args[0]);
 db.Open();
 if (created)
-{
-    using var schema = db.CreateCommand();
-    schema.CommandText = Regex.Replace(File.ReadAllText(args[1]), @"int\s+identity\(1,1\)", "integer", RegexOptions.IgnoreCase);
-    schema.ExecuteNonQuery();
-}
+    RunSql(Regex.Replace(File.ReadAllText(args[1]), @"int\s+identity\(1,1\)", "integer", RegexOptions.IgnoreCase));
 var listener = new TcpListener(IPAddress.Loopback, 1433);
 listener.Start();
 Console.WriteLine("SQL Server stand-in listening on 127.0.0.1:1433, database " + args[0]);
